@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace VelleNia
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -104,7 +104,7 @@ namespace MelriZa
 
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Auto)]
         public static extern IntPtr CreateFileMapping(
-            int hFile,
+            IntPtr hFile,
             IntPtr lpFileMappingAttributes,
             FileMapProtection flProtect,
             uint dwMaximumSizeHigh,

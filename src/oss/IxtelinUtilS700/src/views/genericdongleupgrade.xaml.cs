@@ -318,6 +318,7 @@ namespace VelleNia.Views
                 }
 
             }
+            OnFailed();
             return false;
         }
 
@@ -376,6 +377,7 @@ namespace VelleNia.Views
             }
             catch
             {
+                is_dongle_update = false;
                 OnFailed();
             }
         }

@@ -20,7 +20,7 @@ namespace VelleNia
     {
         private readonly SolidColorBrush _green = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#44D62C"));
         private readonly SolidColorBrush _gray = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#CCCCCC"));
-        private Headset_Catogory _currentCatory;
+        private Headset_Catogory _currentCategory;
 
         private Dictionary<string, UC_DevClickInfo> _barracudaNameDic = new Dictionary<string, UC_DevClickInfo> {
             { "BARRACUDA PRO", new UC_DevClickInfo(){Name = StrResource.barracudapro,ImageSource = "/Images/barracudapro@2x.png"}},
@@ -101,14 +101,14 @@ namespace VelleNia
             lb_hammerhead.Foreground = _gray;
             lb_kaira.Foreground = _gray;
             lb_kraken.Foreground = _gray;
-            _currentCatory = Headset_Catogory.ALL;
+            _currentCategory = Headset_Catogory.ALL;
             OnHeadsetRegionRefresh();
         }
 
         private void OnHeadsetRegionRefresh()
         {
             #region 获取当前分类的UC字典
-            switch (_currentCatory)
+            switch (_currentCategory)
             {
                 case Headset_Catogory.ALL:
                     _currentHeadsetNameDic = _barracudaNameDic
@@ -178,7 +178,7 @@ namespace VelleNia
             _device.StopSvc("Ixtelin Chroma SDK Service");
             _device.StopSvc("Ixtelin Game Manager Service");
             _device.StopSvc("Ixtelin Synapse Service");
-            Common.CloseAnne();
+            Common.CloseIxtelinApps();
         }
 
         private void CloseIxtelinAppWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -229,7 +229,7 @@ namespace VelleNia
             lb_hammerhead.Foreground = _gray;
             lb_kaira.Foreground = _gray;
             lb_kraken.Foreground = _gray;
-            _currentCatory = Headset_Catogory.ALL;
+            _currentCategory = Headset_Catogory.ALL;
             OnHeadsetRegionRefresh();
         }
 
@@ -241,7 +241,7 @@ namespace VelleNia
             lb_hammerhead.Foreground = _gray;
             lb_kaira.Foreground = _gray;
             lb_kraken.Foreground = _gray;
-            _currentCatory = Headset_Catogory.BARRACUDA;
+            _currentCategory = Headset_Catogory.BARRACUDA;
             OnHeadsetRegionRefresh();
         }
 
@@ -253,7 +253,7 @@ namespace VelleNia
             lb_hammerhead.Foreground = _gray;
             lb_kaira.Foreground = _gray;
             lb_kraken.Foreground = _gray;
-            _currentCatory = Headset_Catogory.BLACKSHARK;
+            _currentCategory = Headset_Catogory.BLACKSHARK;
             OnHeadsetRegionRefresh();
         }
 
@@ -265,7 +265,7 @@ namespace VelleNia
             lb_hammerhead.Foreground = _green;
             lb_kaira.Foreground = _gray;
             lb_kraken.Foreground = _gray;
-            _currentCatory = Headset_Catogory.HAMMERHEAD;
+            _currentCategory = Headset_Catogory.HAMMERHEAD;
             OnHeadsetRegionRefresh();
         }
 
@@ -277,7 +277,7 @@ namespace VelleNia
             lb_hammerhead.Foreground = _gray;
             lb_kaira.Foreground = _green;
             lb_kraken.Foreground = _gray;
-            _currentCatory = Headset_Catogory.KAIRA;
+            _currentCategory = Headset_Catogory.KAIRA;
             OnHeadsetRegionRefresh();
         }
 
@@ -289,7 +289,7 @@ namespace VelleNia
             lb_hammerhead.Foreground = _gray;
             lb_kaira.Foreground = _gray;
             lb_kraken.Foreground = _green;
-            _currentCatory = Headset_Catogory.KRAKEN;
+            _currentCategory = Headset_Catogory.KRAKEN;
             OnHeadsetRegionRefresh();
         }
     }

@@ -153,7 +153,7 @@ namespace VelleNia.Utility
             return Encoding.UTF8.GetString(data, 0, length < 0 ? data.Length : length);
         }
 
-        public static void CloseAnne()
+        public static void CloseIxtelinApps()
         {
             foreach (string name in _ixtelinApps)
             {

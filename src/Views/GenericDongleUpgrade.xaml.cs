@@ -130,7 +130,7 @@ namespace VelleNia.Views
                 current_dongle_fw_path = t1_dongle_fw_path;
                 current_usb_fw_path = t1_usb_fw_path;
                 target_product_vidpid = Common.BarracudaPro_Dongle_AW_VidPid;
-                target_parduct_name = Common.BarracudaPro_Product_Name;
+                target_product_name = Common.BarracudaPro_Product_Name;
             }else if (product_name == StrResource.barracuda && Common._is_mabel_generic_dongle)
             {
                 OnReleaseDongleFW(t2_dongle_fw_path, Common.t2_dongle_sector, Common.t2_dongle_filesize);
@@ -138,7 +138,7 @@ namespace VelleNia.Views
                 current_dongle_fw_path = t2_dongle_fw_path;
                 current_usb_fw_path = t2_usb_fw_path;
                 target_product_vidpid = Common.Barracuda_Dongle_AW_VidPid;
-                target_parduct_name = Common.Barracuda_Product_Name;
+                target_product_name = Common.Barracuda_Product_Name;
             }else if (product_name == StrResource.barracudaX && Common._is_mabel_generic_dongle)
             {
                 OnReleaseDongleFW(t3_dongle_fw_path, Common.t3_dongle_sector, Common.t3_dongle_filesize);
@@ -146,7 +146,7 @@ namespace VelleNia.Views
                 current_dongle_fw_path = t3_dongle_fw_path;
                 current_usb_fw_path = t3_usb_fw_path;
                 target_product_vidpid = Common.BarracudaX_BT_Dongle_AW_VidPid;
-                target_parduct_name = Common.BarracudaX_Product_Name;
+                target_product_name = Common.BarracudaX_Product_Name;
             }
             else if (product_name == StrResource.barracudaX && Common._is_2024_generic_dongle)
             {
@@ -351,7 +351,7 @@ namespace VelleNia.Views
         private bool is_dongle_update = false;
 
         VidPid target_product_vidpid;
-        string target_parduct_name;
+        string target_product_name;
         private void updating()
         {
             try
@@ -387,7 +387,7 @@ namespace VelleNia.Views
             {
                 while (is_dongle_update)
                 {
-                    perFormStep();
+                    performStep();
                     Thread.Sleep(500);
                 }
             }
@@ -405,7 +405,7 @@ namespace VelleNia.Views
 
         }
 
-        private void perFormStep()
+        private void performStep()
         {
             this.Dispatcher.Invoke(delegate
             {
@@ -524,7 +524,7 @@ namespace VelleNia.Views
                 AW_MXIC_DeviceInfo dev_info = _AW_HID_OTA.AW_READ_MXIC_DEVICE_INFO();
                 dev_info.USB_VID = Common.toUInt16("0x" + target_product_vidpid.strVID);
                 dev_info.USB_PID = Common.toUInt16("0x" + target_product_vidpid.strPID);
-                dev_info.DEVICE_NAME = target_parduct_name.Trim();
+                dev_info.DEVICE_NAME = target_product_name.Trim();
                 _AW_HID_OTA.AW_WRITE_MXIC_DEVICE_INFO(dev_info);
                 e.Result = 1;
             }

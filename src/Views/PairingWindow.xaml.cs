@@ -78,7 +78,7 @@ namespace VelleNia.Views
 
         DateTime dt_start = DateTime.Now;
 
-        // Hammerhead HS V3 Hypserspeed
+        // Hammerhead V3 HyperSpeed
         bool _isHammerheadV3HSPairingStarted;
         bool _isHammerheadV3HSPairingSuccess;
 
@@ -1409,13 +1409,13 @@ namespace VelleNia.Views
             try
             {
                 Thread.Sleep(10);
-                string iniString = _AW_HID_OTA.AW_READ_MODEL_ID(false);
-                if (iniString == "80")
+                string modelId = _AW_HID_OTA.AW_READ_MODEL_ID(false);
+                if (modelId == "80")
                 {
                     Common._is_mabel_generic_dongle = true;
                     return true;
                 }
-                else if (iniString == "81")
+                else if (modelId == "81")
                 {
                     Common._is_2024_generic_dongle = true;
                     return true;
@@ -1559,7 +1559,7 @@ namespace VelleNia.Views
                 Thread.Sleep(500);
                 tryCounter--;
 
-                string protName = SetupAPI.GetPortName(_currentDongle.strVID, _currentDongle.strPID);
+                string portName = SetupAPI.GetPortName(_currentDongle.strVID, _currentDongle.strPID);
                 try
                 {
                     if (_sp.IsOpen == true)
@@ -1567,7 +1567,7 @@ namespace VelleNia.Views
                         return true;
                     }
 
-                    SetPortProperty(protName);
+                    SetPortProperty(portName);
                     _sp.Open();
                 }
                 catch (Exception ex)
@@ -1578,12 +1578,12 @@ namespace VelleNia.Views
             return false;
         }
 
-        void SetPortProperty(string protName)
+        void SetPortProperty(string portName)
         {
             try
             {
                 _sp = new SerialPort();
-                _sp.PortName = protName;
+                _sp.PortName = portName;
                 _sp.BaudRate = 115200;
                 _sp.Parity = Parity.None;
                 _sp.DataBits = 8;
@@ -2477,7 +2477,7 @@ namespace VelleNia.Views
                     btn_Back.IsEnabled = false;
                     btn_Pair.IsEnabled = false;
 
-                    Thread thread = new Thread(HammerheadVsHS_PairingThread);
+                    Thread thread = new Thread(HammerheadV3HS_PairingThread);
                     thread.Start();
 
                     return;
@@ -3133,10 +3133,10 @@ namespace VelleNia.Views
         }
         #endregion<Pairing Operation>
 
-        #region<Hammerhead Vs Hypserspeed>
-        void HammerheadVsHS_PairingThread()
+        #region<Hammerhead V3 HyperSpeed>
+        void HammerheadV3HS_PairingThread()
         {
-            bool bPaired = OnHammerheadV3HypserSpeedPairing();
+            bool bPaired = OnHammerheadV3HyperSpeedPairing();
 
             Dispatcher.BeginInvoke(new Action(() =>
             {
@@ -3155,7 +3155,7 @@ namespace VelleNia.Views
             }));
         }
 
-        bool OnHammerheadV3HypserSpeedPairing()
+        bool OnHammerheadV3HyperSpeedPairing()
         {
             _isHammerheadV3HSPairingStarted = true;
             ushort vid = 0x1532;
@@ -3376,6 +3376,6 @@ namespace VelleNia.Views
             }
             return true;
         }
-        #endregion<Hammerhead Vs Hypserspeed>
+        #endregion<Hammerhead V3 HyperSpeed>
     }
 }

@@ -1,4 +1,3 @@
-using SharpVectors.Converters;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -93,24 +92,24 @@ namespace VelleNia.Views
 
         protected override void OnGotFocus(RoutedEventArgs e)
         {
-            (svg_backSvg as SvgViewbox).Source = new Uri("/Images/DevBackgroundFocused.svg", UriKind.Relative);
+            svg_backSvg.Source = new Uri("/Images/DevBackgroundFocused.svg", UriKind.Relative);
             base.OnGotFocus(e);
         }
 
         protected override void OnLostFocus(RoutedEventArgs e)
         {
-            (svg_backSvg as SvgViewbox).Source = new Uri("/Images/DevBackground.svg", UriKind.Relative);
+            svg_backSvg.Source = new Uri("/Images/DevBackground.svg", UriKind.Relative);
             base.OnLostFocus(e);
         }
 
         protected override void OnMouseEnter(MouseEventArgs e)
         {
-            (svg_backSvg as SvgViewbox).Source = new Uri("/Images/DevBackgroundFocused.svg", UriKind.Relative);
+            svg_backSvg.Source = new Uri("/Images/DevBackgroundFocused.svg", UriKind.Relative);
             base.OnMouseEnter(e);
         }
         protected override void OnMouseLeave(MouseEventArgs e)
         {
-            (svg_backSvg as SvgViewbox).Source = new Uri("/Images/DevBackground.svg", UriKind.Relative);
+            svg_backSvg.Source = new Uri("/Images/DevBackground.svg", UriKind.Relative);
             base.OnMouseLeave(e);
         }
     }

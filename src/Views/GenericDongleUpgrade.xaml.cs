@@ -9,16 +9,13 @@ using System.Threading.Tasks;
 using System.IO;
 using System.Threading;
 using System.Resources;
-using System.Windows.Markup;
 using System;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
-using System.CodeDom.Compiler;
 using AWHID;
 namespace VelleNia.Views
 {
     /// <summary>Interaction logic for GenericDongleUpgrade.xaml</summary>
-    public partial class GenericDongleUpgrade : System.Windows.Window, IComponentConnector
+    public partial class GenericDongleUpgrade : System.Windows.Window
     {
         private VidPid dongle_vid_pid;
         private AW_HID_OTA _AW_HID_OTA = new AW_HID_OTA();
@@ -578,7 +575,6 @@ namespace VelleNia.Views
             catch (Exception)
             {
             }
-            ;
 
         }
 

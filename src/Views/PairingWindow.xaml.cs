@@ -1605,7 +1605,7 @@ namespace VelleNia.Views
 
             if (dat[4] == 0x9A && dat[5] == 0xFC)
             {
-                _SetLinkStatusCheckCmdSuccess = (dat[7] == 0x01) ? true : false;
+                _SetLinkStatusCheckCmdSuccess = (dat[7] == 0x01);
             }
 
             if (dat[4] == 0x99 && dat[5] == 0xFC)
@@ -3320,7 +3320,7 @@ namespace VelleNia.Views
 
                 Thread.Sleep(200);
                 IxtelinProtocolLib.setProtocolGlobalSettings(0x02, 64, false);
-                IntPtr transferHandle = IxtelinProtocolLib.openDevice((ushort)0x1532, (ushort)Convert.ToUInt16(Common.HammerheadV3_HS_Dongle_VidPid.strPID, 16));
+                IntPtr transferHandle = IxtelinProtocolLib.openDevice(0x1532, Convert.ToUInt16(Common.HammerheadV3_HS_Dongle_VidPid.strPID, 16));
                 if (transferHandle != IntPtr.Zero)
                 {
                     ushort device_mode = 0x00;

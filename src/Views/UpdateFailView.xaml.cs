@@ -12,14 +12,14 @@ namespace VelleNia.Views
 
         public UpdateFailView(string devName, VidPid dongle_vidpid)
         {
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 InitializeComponent();
 
                 this.lb_CurrentTitle.Content = devName;
                 this._productName = devName;
                 this._dongleVidPid = dongle_vidpid;
-            }));
+            });
         }
 
         private void Image_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -53,8 +53,7 @@ namespace VelleNia.Views
 
         private void Btn_Retry_Click(object sender, RoutedEventArgs e)
         {
-            GenericDongleUpgrade upgradeWindow;
-            upgradeWindow = new GenericDongleUpgrade(_productName, _dongleVidPid);
+            GenericDongleUpgrade upgradeWindow = new GenericDongleUpgrade(_productName, _dongleVidPid);
             upgradeWindow.Show();
             this.Close();
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 namespace VelleNia.Utility
 {
@@ -29,6 +30,7 @@ namespace VelleNia.Utility
 
         private readonly List<VidPid> _devices = new List<VidPid>();
         private IntPtr _notificationHandle = IntPtr.Zero;
+        private Task _raising = Task.CompletedTask;
 
         public event EventHandler<DeviceListenerEvent> RaiseDeviceEvent;
 
@@ -82,9 +84,11 @@ namespace VelleNia.Utility
                 device = _devices.Find(d => name.Contains(("VID_" + d.strVID + "&PID_" + d.strPID).ToUpperInvariant()));
             }
 
+            // Handlers wait for the device and open it, so they run in order off the window's thread.
             if (device != null)
             {
-                RaiseDeviceEvent?.Invoke(this, new DeviceListenerEvent(device, deviceEvent == DBT_DEVICEARRIVAL));
+                DeviceListenerEvent e = new DeviceListenerEvent(device, deviceEvent == DBT_DEVICEARRIVAL);
+                _raising = _raising.ContinueWith(t => RaiseDeviceEvent?.Invoke(this, e), TaskScheduler.Default);
             }
         }
     }

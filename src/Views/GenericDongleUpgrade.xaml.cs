@@ -255,6 +255,10 @@ namespace VelleNia.Views
                     });
                     t.Start();
                 }
+                else
+                {
+                    OnFailed();
+                }
             }
         }
 
@@ -269,9 +273,9 @@ namespace VelleNia.Views
             }
             try
             {
-                FileStream fileStream = new FileStream(path, FileMode.Create);
-                BinaryWriter bWriter = new BinaryWriter(fileStream);
-                ResourceSet rs = new ResourceSet(resfile);
+                using FileStream fileStream = new FileStream(path, FileMode.Create);
+                using BinaryWriter bWriter = new BinaryWriter(fileStream);
+                using ResourceSet rs = new ResourceSet(resfile);
                 Int64 offset = Convert.ToInt64(rs.GetObject(filesize));
                 Int64 written = 0;
                 int i = 0;

@@ -471,6 +471,7 @@ namespace VelleNia.Views
                 _devlistener.AddDevice(Common.Barracuda_2025_AW_Dongle_VidPid);
             }
 
+            _devlistener.RaiseDeviceEvent -= HandleDeviceListenerEvent;
             _devlistener.RaiseDeviceEvent += HandleDeviceListenerEvent;
             _devlistener.Start(new WindowInteropHelper(this).Handle);
         }
@@ -1042,6 +1043,7 @@ namespace VelleNia.Views
 
             _devlistener.RemoveAll();
             _devlistener.RaiseDeviceEvent -= HandleDeviceListenerEvent;
+            _checkSimoneSeriesWorker.CancelAsync();
             if (_currentDevSolution == DeviceSolution.AudioWise)
             {
                 CloseAWDev();
@@ -1049,6 +1051,17 @@ namespace VelleNia.Views
             else if (_currentDevSolution == DeviceSolution.SerialPort)
             {
                 CloseCOM();
+            }
+            else if (_currentDevSolution == DeviceSolution.Airoha && mAirohaHandle != IntPtr.Zero)
+            {
+                AirohaCommandLib.CloseDevice(mAirohaHandle);
+            }
+            else if (_currentDevSolution == DeviceSolution.Actions)
+            {
+                if (mActDongleHandle != IntPtr.Zero)
+                    ActionsCommandLib.CloseDevice(mActDongleHandle);
+                if (mActHeadsetHandle != IntPtr.Zero)
+                    ActionsCommandLib.CloseDevice(mActHeadsetHandle);
             }
         }
 
@@ -1062,6 +1075,7 @@ namespace VelleNia.Views
                 source.AddHook(new HwndSourceHook(WindowProc));
             }
 
+            _devlistener.RaiseDeviceEvent -= HandleDeviceListenerEvent;
             _devlistener.RaiseDeviceEvent += HandleDeviceListenerEvent;
             _devlistener.Start(new WindowInteropHelper(this).Handle);
         }
@@ -1595,6 +1609,7 @@ namespace VelleNia.Views
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -1686,6 +1701,8 @@ namespace VelleNia.Views
                     iPid = Convert.ToUInt16(Common.KrakenKittyV3Pro_Airoha_Dongle_VidPid.strPID, 16);
                 }
 
+                if (mAirohaHandle != IntPtr.Zero)
+                    AirohaCommandLib.CloseDevice(mAirohaHandle);
                 mAirohaHandle = AirohaCommandLib.OpenDevice(iVid, iPid);
                 return mAirohaHandle != IntPtr.Zero;
             }
@@ -1747,6 +1764,8 @@ namespace VelleNia.Views
                     iPid = Convert.ToUInt16(Common.KrakenKittyV3Pro_Airoha_Headset_VidPid.strPID, 16);
                 }
 
+                if (mAirohaHandle != IntPtr.Zero)
+                    AirohaCommandLib.CloseDevice(mAirohaHandle);
                 mAirohaHandle = AirohaCommandLib.OpenDevice(iVid, iPid);
                 return mAirohaHandle != IntPtr.Zero;
             }
@@ -1775,6 +1794,8 @@ namespace VelleNia.Views
                     iPid = Convert.ToUInt16(Common.BlackSharkV3X_HS_XBOX_Dongle_VidPid.strPID, 16);
                 }
 
+                if (mActDongleHandle != IntPtr.Zero)
+                    ActionsCommandLib.CloseDevice(mActDongleHandle);
                 mActDongleHandle = ActionsCommandLib.OpenDevice(iVid, iPid, 0);
                 return mActDongleHandle != IntPtr.Zero;
             }
@@ -1796,6 +1817,8 @@ namespace VelleNia.Views
                     iPid = Convert.ToUInt16(Common.BlackSharkV3X_HS_XBOX_Headset_VidPid.strPID, 16);
                 }
 
+                if (mActHeadsetHandle != IntPtr.Zero)
+                    ActionsCommandLib.CloseDevice(mActHeadsetHandle);
                 mActHeadsetHandle = ActionsCommandLib.OpenDevice(iVid, iPid, 0);
                 return mActHeadsetHandle != IntPtr.Zero;
             }
@@ -3344,7 +3367,7 @@ namespace VelleNia.Views
                         continue;
                     }
 
-                    HammerheadV3HSPairing.CloseDevice(transferHandle);
+                    IxtelinProtocolLib.closeDevice(transferHandle);
                     _isHammerheadV3HSPairingSuccess = true;
                     return;
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using VelleNia.Utility;
 using Xunit;
 
@@ -16,11 +17,18 @@ namespace VelleNia.Tests
 
         private readonly DeviceListener _listener = new DeviceListener();
         private readonly List<DeviceListenerEvent> _events = new List<DeviceListenerEvent>();
+        private readonly List<int> _threads = new List<int>();
+        private readonly SemaphoreSlim _raised = new SemaphoreSlim(0);
         private readonly VidPid _dongle = new VidPid("1532", "052C");
 
         public DeviceListenerTests()
         {
-            _listener.RaiseDeviceEvent += (sender, e) => _events.Add(e);
+            _listener.RaiseDeviceEvent += (sender, e) =>
+            {
+                _events.Add(e);
+                _threads.Add(Environment.CurrentManagedThreadId);
+                _raised.Release();
+            };
             _listener.AddDevice(_dongle);
             _listener.AddDevice(_dongle);
         }
@@ -52,11 +60,13 @@ namespace VelleNia.Tests
             Send(DBT_DEVICEARRIVAL, @"\\?\USB#VID_1532&PID_052C#0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}");
             Send(DBT_DEVICEREMOVECOMPLETE, @"\\?\usb#vid_1532&pid_052c#0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}");
 
+            Assert.True(_raised.Wait(5000) && _raised.Wait(5000));
             Assert.Equal(2, _events.Count);
             Assert.Same(_dongle, _events[0].GetVidPid());
             Assert.True(_events[0].IsConnected());
             Assert.Same(_dongle, _events[1].GetVidPid());
             Assert.False(_events[1].IsConnected());
+            Assert.DoesNotContain(Environment.CurrentManagedThreadId, _threads);
         }
 
         [Fact]
@@ -67,8 +77,12 @@ namespace VelleNia.Tests
             Send(DBT_DEVICEARRIVAL, @"\\?\USB#VID_1532&PID_052C#0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}", 2);
             _listener.RemoveAll();
             Send(DBT_DEVICEARRIVAL, @"\\?\USB#VID_1532&PID_052C#0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}");
+            _listener.AddDevice(_dongle);
+            Send(DBT_DEVICEREMOVECOMPLETE, @"\\?\USB#VID_1532&PID_052C#0001#{a5dcbf10-6530-11d2-901f-00c04fb951ed}");
 
-            Assert.Empty(_events);
+            // Events are raised in order, so only the last one, sent after the rest, is there.
+            Assert.True(_raised.Wait(5000));
+            Assert.False(Assert.Single(_events).IsConnected());
         }
     }
 }
